@@ -22,15 +22,12 @@ public class Car1Movement : MonoBehaviour {
 		startMoving = false;
 		checkEnemyTag = false;
 		stopCar = false;
+		StartCoroutine (WaitBeforeMoving());
 	}
 	
 	// Update is called once per frame
 	void Update () 
 	{
-		// Starts a new coroutine every frame; each one re-enables the enemies' EnemyShooting after
-		// its wait.
-		StartCoroutine (WaitBeforeMoving());
-
 		if (startMoving == true && stopCar == false )
 		{
 			float distance = speed * Time.deltaTime;

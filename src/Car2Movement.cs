@@ -22,14 +22,12 @@ public class Car2Movement : MonoBehaviour {
 		startMoving = false;
 		checkEnemyTag = false;
 		stopCar = false;
+		StartCoroutine (WaitBeforeMoving());
 	}
 	
 	// Update is called once per frame
 	void Update () 
 	{
-		// Starts a new coroutine every frame; movement begins 30 seconds after the first one.
-		StartCoroutine (WaitBeforeMoving());
-
 		if (startMoving == true && stopCar == false )
 		{
 			float distance = speed * Time.deltaTime;

@@ -302,6 +302,11 @@ public class PlayerController1 : MonoBehaviour
 								Debug.Log ("Enemy is SHot!");
 								KillEnemy (hitObject);
 							}
+
+							if (hitObject.collider.tag == "trainCollider" && Parameters.Constants.TrainSHotAllowed)
+							{
+								ReduceTrainHealth ();
+							}
 						}
 						
 					}
