@@ -293,7 +293,7 @@ namespace UnityEngine
 		{
 			hitInfo = new RaycastHit ();
 			hitInfo.distance = maxDistance;
-			foreach (BoxCollider box in FindBoxes ())
+			foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider> ().Where (b => b.enabled))
 			{
 				float near = 0, far = maxDistance;
 				int axis = -1;
@@ -324,8 +324,6 @@ namespace UnityEngine
 			}
 			return hitInfo.collider != null;
 		}
-
-		static IEnumerable<BoxCollider> FindBoxes () { return Object.FindObjectsOfType<BoxCollider> ().Where (b => b.enabled); }
 	}
 
 	public class WaitForSeconds
