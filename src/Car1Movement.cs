@@ -72,7 +72,7 @@ public class Car1Movement : MonoBehaviour {
 
 		for (int i=0; i<Enemies.Length; i++)
 		{
-			Enemies[i].GetComponent<EnemyShooting>().enabled = true;
+			Enemies[i].GetComponent<EnemyShooting>().enabled = Enemies[i].tag != "deadEnemy";
 		}
 	}
 }

@@ -74,7 +74,7 @@ public class Car2Movement : MonoBehaviour {
 
 		for (int i=0; i<Enemies.Length; i++)
 		{
-			Enemies[i].GetComponent<EnemyShooting>().enabled = true;
+			Enemies[i].GetComponent<EnemyShooting>().enabled = Enemies[i].tag != "deadEnemy";
 		}
 	}
 }

@@ -124,7 +124,7 @@ public class PlayerController1 : MonoBehaviour
 				gameObject.GetComponent<MouseLooking>().enabled = false;
 				Constants.State = Constants.Game_State.In_Pause;
 			}
-			else if (Parameters.GameInProgress == false)
+			else if (Parameters.GameInProgress == false && PauseLayer.activeSelf)
 			{
 				Parameters.GameInProgress = true;
 				Time.timeScale = 1;

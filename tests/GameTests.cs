@@ -112,7 +112,10 @@ public class GameTests
 	[Fact]
 	public void EscapeAndThePauseButtonsPauseAndResume ()
 	{
-		Play ("level 2", "tap ClearInstructionButton", "key escape");
+		Play ("level 2", "key escape");
+		Assert.Equal (Constants.Game_State.In_Briefing, Constants.State);
+		Assert.Equal (0, Time.timeScale);
+		Play ("tap ClearInstructionButton", "key escape");
 		Assert.Equal (Constants.Game_State.In_Pause, Constants.State);
 		Assert.True (Level.Player.PauseLayer.activeSelf);
 		Assert.Equal (0, Time.timeScale);
@@ -192,7 +195,9 @@ public class GameTests
 	[Fact]
 	public void CarsDriveWithTheirRidersAfterTheirWaitAndStopWhenAllAreDead ()
 	{
-		Play ("level 2", "wait 40", "tap ClearInstructionButton", "wait 1");
+		Play ("level 7", "aim 0", "tap Trigger");
+		Assert.False (Level.Enemies ()[0].GetComponent<EnemyShooting> ().enabled);
+		Play ("level 7", "wait 40", "tap ClearInstructionButton", "wait 1");
 		GameObject[] riders = Level.Enemies ().Take (6).ToArray ();
 		Assert.True (Level.Cars[0].transform.position.x > -60);
 		Assert.Equal (Level.Cars[0].transform.position.x, riders[0].transform.position.x);
@@ -200,9 +205,10 @@ public class GameTests
 		Play ("key escape", "wait 40", "key escape", "wait 28");
 		Assert.Equal (-60, Level.Cars[1].transform.position.x);
 		Assert.False (riders[3].GetComponent<EnemyShooting> ().enabled);
-		Play ("wait 2");
+		Play ("aim 3", "tap Trigger", "wait 2");
 		Assert.True (Level.Cars[1].transform.position.x > -60);
-		Assert.True (riders[3].GetComponent<EnemyShooting> ().enabled);
+		Assert.True (riders[4].GetComponent<EnemyShooting> ().enabled);
+		Assert.False (riders[3].GetComponent<EnemyShooting> ().enabled);
 		Play ("aim 0", "tap Trigger", "aim 1", "tap Trigger", "aim 2", "tap Trigger", "wait 0.1");
 		float stopped = Level.Cars[0].transform.position.x;
 		Play ("wait 1");
