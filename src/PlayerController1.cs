@@ -200,8 +200,7 @@ public class PlayerController1 : MonoBehaviour
 		if (reductionInHealth >= 0.2f)
 		{
 			reductionInHealth -= 0.1f;
-			GameObject clone;
-			clone = (GameObject) Instantiate(EngineHitDetonator, TrainEngine.transform.position,Quaternion.identity);
+			Instantiate(EngineHitDetonator, TrainEngine.transform.position,Quaternion.identity);
 			
 			TrainHealthBar.transform.localScale = new Vector3(reductionInHealth, 1, 1);
 			Debug.Log ("Image scale: " + TrainHealthBar.transform.localScale.x);
@@ -210,8 +209,7 @@ public class PlayerController1 : MonoBehaviour
 		if (reductionInHealth <= 0.2f)
 		{
 			Parameters.Constants.StopTrain = true;
-			GameObject clone;
-			clone = (GameObject) Instantiate(currentDetonator, TrainEngine.transform.position,Quaternion.identity);
+			Instantiate(currentDetonator, TrainEngine.transform.position,Quaternion.identity);
 			arrowBoard.SetActive (false);
 			AudioSource.PlayClipAtPoint(Blast, this.transform.position, 0.1f);
 		}
@@ -286,7 +284,7 @@ public class PlayerController1 : MonoBehaviour
 						}
 
 						
-						AudioSource audioSource = PlayClipAt(Shot, transform.position);
+						PlayClipAt(Shot, transform.position);
 						// Shots always aim at the screen centre, where the crosshair or scope
 						// sits, not at the touch point.
 						x = Screen.width/2;
@@ -479,7 +477,7 @@ public class PlayerController1 : MonoBehaviour
 		// vehicles use it to know everyone is dead.
 		if (enemy.tag != "deadEnemy")
 		{
-			GameObject clone1 =  (GameObject)Instantiate(EnemyBloodDetonator, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
+			Instantiate(EnemyBloodDetonator, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
 
 			enemy.GetComponent<Animation>().Play("Daying_on_back");
 			enemy.tag = "deadEnemy";
