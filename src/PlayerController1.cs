@@ -425,7 +425,7 @@ public class PlayerController1 : MonoBehaviour
 						Camera.main.fieldOfView = fov;
 						// Adds one level; guarded by < Level4, so at most four steps down, e.g. 90
 						// to 50 FOV, clamped to 15..90.
-						ZoomLevel = ScopeLevel.Level1 + (int)ZoomLevel;
+						ZoomLevel++;
 						ZoomView.SetActive(true);
 						CrossHair.SetActive(false);
 					}
@@ -439,7 +439,7 @@ public class PlayerController1 : MonoBehaviour
 						fov = Mathf.Clamp(fov, minFov, maxFov);
 						
 						Camera.main.fieldOfView = fov;
-						ZoomLevel = (ScopeLevel) ((int)ZoomLevel - 1);
+						ZoomLevel--;
 						ZoomView.SetActive(true);
 						CrossHair.SetActive(false);
 					}
